@@ -991,12 +991,12 @@ public abstract class GameController : MonoBehaviour
 	/// </summary>
 	protected void OnDestroy()
 	{
-		if (UI.OnStateChangedEvent != null) {
+		if (OnGameStateChanged != null) {
 			foreach (var del in OnGameStateChanged.GetInvocationList()) {
 				OnGameStateChanged -= (GameStateChanged)del;
 			}
 		}
-		if (UI.OnBeforeStateChangedEvent != null) {
+		if (OnViewChanged != null) {
 			foreach (var del in OnViewChanged.GetInvocationList()) {
 				OnViewChanged -= (ViewChanged)del;
 			}
