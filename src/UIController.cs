@@ -56,6 +56,10 @@ public class UIController : MonoBehaviour
     /// Script handling the color theme.
     /// </summary>
     public ColorProvider ColorProvider;
+    /// <summary>
+    /// Levels open in the level editor instead of the game.
+    /// </summary>
+    public bool EditorMode;
     #endregion
 
     #region Private fields
@@ -385,11 +389,12 @@ public class UIController : MonoBehaviour
     /// <param name="levelIdx">The level index.</param>
     public void LoadLevel(int setIdx, int levelIdx)
     {
-        // An existing controller is reused only when its exact type is IngameController. Any other
-        // type, including a tutorial controller, is replaced.
-        if (CurrentController == null || CurrentController.GetType() != typeof(IngameController))
+        // An existing controller is reused only when its exact type is IngameController, or
+        // EditorController in editor mode. Any other type, including a tutorial controller, is replaced.
+        var controllerType = EditorMode ? typeof(EditorController) : typeof(IngameController);
+        if (CurrentController == null || CurrentController.GetType() != controllerType)
         {
-            RaiseGameControllerChanged(Playground.AddComponent<IngameController>());
+            RaiseGameControllerChanged((GameController)Playground.AddComponent(controllerType));
         }
 
         Game.CurrentSetIndex = setIdx;
