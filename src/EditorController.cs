@@ -209,8 +209,14 @@ public class EditorController : GameController
 		RaisePerspectiveChanged();
 	}
 
+	/// <summary>
+	/// Sorts the current set by Level.CompareTo, keeps the current level current and saves the levels.
+	/// </summary>
 	private void Reorder()
 	{
+		CurrentSet.Sort();
+		Game.CurrentLevelIndex = CurrentSet.IndexOf(CurrentLevel);
+		Game.SerializeLevelData();
 	}
 
 	protected void OnGUI()

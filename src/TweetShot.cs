@@ -1,7 +1,12 @@
+using System;
+using System.IO;
 using UnityEngine;
 
 public class TweetShot : MonoBehaviour
 {
+    private const string ScreenshotFile = "Screenshot.png";
+    private const string TweetUrl = "https://twitter.com/intent/tweet?text=";
+
     private bool _composeTweet;
 
     public void ComposeTweet()
@@ -9,8 +14,13 @@ public class TweetShot : MonoBehaviour
         _composeTweet = true;
     }
 
+    /// <summary>
+    /// Writes the screenshot under Game.RootPath and opens the tweet address with the share text.
+    /// </summary>
     void PostTweet(Texture2D screenshot)
     {
+        File.WriteAllBytes(Game.RootPath + ScreenshotFile, screenshot.EncodeToPNG());
+        Application.OpenURL(TweetUrl + Uri.EscapeDataString(Localization.TwitterText));
     }
 
     /// <summary>

@@ -170,6 +170,11 @@ namespace UnityEngine
                     if (text.enabled && Alpha(text) > 0.01f && StripTags(text.text).Trim().Length > 0)
                         output.WriteLine("text {0}: {1}", text.name, StripTags(text.text));
                 }
+                foreach (var image in root.GetComponentsInChildren<Image>())
+                {
+                    if (image.enabled && image.sprite != null && Alpha(image) > 0.01f)
+                        output.WriteLine("image {0}: {1}", image.name, image.sprite.name);
+                }
                 foreach (var button in root.GetComponentsInChildren<Button>())
                 {
                     var label = button.GetComponentInChildren<Text>();
