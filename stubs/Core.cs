@@ -242,6 +242,7 @@ namespace UnityEngine
         internal bool _enabled = true;
         internal bool _awoken;
         internal bool _started;
+        internal Action _update, _onGUI, _onPostRender;
 
         public bool enabled
         {
@@ -268,16 +269,34 @@ namespace UnityEngine
         private Vector3 _localPosition;
         private Quaternion _localRotation = Quaternion.identity;
         private Vector3 _localScale = Vector3.one;
+        // As in Unity, the euler angles last set are kept and read back; the rotation follows from
+        // them when it is needed.
+        private Vector3 _localEuler;
+        private bool _hasEuler, _rotationStale;
 
         public Vector3 localPosition { get { return _localPosition; } set { _localPosition = value; } }
-        public Quaternion localRotation { get { return _localRotation; } set { _localRotation = value; } }
         public Vector3 localScale { get { return _localScale; } set { _localScale = value; } }
-        public Vector3 localEulerAngles { get { return _localRotation.eulerAngles; } set { _localRotation = Quaternion.Euler(value); } }
+
+        public Quaternion localRotation
+        {
+            get
+            {
+                if (_rotationStale) { _localRotation = Quaternion.Euler(_localEuler); _rotationStale = false; }
+                return _localRotation;
+            }
+            set { _localRotation = value; _hasEuler = _rotationStale = false; }
+        }
+
+        public Vector3 localEulerAngles
+        {
+            get { return _hasEuler ? _localEuler : _localRotation.eulerAngles; }
+            set { _localEuler = value; _hasEuler = _rotationStale = true; }
+        }
 
         public Quaternion rotation
         {
-            get { return _parent == null ? _localRotation : _parent.rotation * _localRotation; }
-            set { _localRotation = _parent == null ? value : _parent.rotation.inverse * value; }
+            get { return _parent == null ? localRotation : _parent.rotation * localRotation; }
+            set { localRotation = _parent == null ? value : _parent.rotation.inverse * value; }
         }
 
         public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler(value); } }

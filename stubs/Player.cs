@@ -83,6 +83,28 @@ namespace UnityEngine
         {
             _behaviours.Add(behaviour);
             if (behaviour is Camera camera) Camera._all.Add(camera);
+            behaviour._update = Message(behaviour, "Update");
+            behaviour._onGUI = Message(behaviour, "OnGUI");
+            behaviour._onPostRender = Message(behaviour, "OnPostRender");
+        }
+
+        /// <summary>A per-frame message as a delegate, or null where the script has none.</summary>
+        private static Action Message(Behaviour behaviour, string name)
+        {
+            var method = FindMessage(behaviour.GetType(), name);
+            return method == null || method.ReturnType != typeof(void) ? null : (Action)Delegate.CreateDelegate(typeof(Action), behaviour, method);
+        }
+
+        private static void Call(Behaviour behaviour, Action message, string name)
+        {
+            try
+            {
+                message();
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("{0} in {1}.{2}: {3}", e.GetType().Name, behaviour.GetType().Name, name, e);
+            }
         }
 
         /// <summary>Calls a message on the most derived type that declares it; errors are logged, as Unity does.</summary>
@@ -290,21 +312,22 @@ namespace UnityEngine
             }
             foreach (var behaviour in behaviours)
             {
-                if (behaviour._started && IsActive(behaviour)) Send(behaviour, "Update");
+                if (behaviour._update != null && behaviour._started && IsActive(behaviour)) Call(behaviour, behaviour._update, "Update");
             }
             ResumeCoroutines(false);
-            foreach (var behaviour in ActiveBehaviours())
+            behaviours = ActiveBehaviours();
+            foreach (var behaviour in behaviours)
             {
-                if (behaviour.GetComponent<Camera>() is Camera camera && camera.enabled && behaviour._started)
-                    Send(behaviour, "OnPostRender");
+                if (behaviour._onPostRender != null && behaviour._started && behaviour.GetComponent<Camera>() is Camera camera && camera.enabled)
+                    Call(behaviour, behaviour._onPostRender, "OnPostRender");
             }
             GUI.BeginFrame();
-            foreach (var behaviour in ActiveBehaviours())
+            foreach (var behaviour in behaviours)
             {
-                if (behaviour._started && IsActive(behaviour))
+                if (behaviour._onGUI != null && behaviour._started && IsActive(behaviour))
                 {
                     GUI.changed = false;
-                    Send(behaviour, "OnGUI");
+                    Call(behaviour, behaviour._onGUI, "OnGUI");
                 }
             }
             ResumeCoroutines(true);
