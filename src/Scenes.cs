@@ -205,6 +205,8 @@ public static class Scenes
 		item.LevelImage = MakeImage("LevelImage", item.transform);
 		item.RibbonBackground = MakeImage("RibbonBackground", item.transform);
 		item.Ribbon = MakeImage("Ribbon", item.transform);
+		item.Ribbon.gameObject.SetActive(false);
+		item.RibbonBackground.gameObject.SetActive(false);
 		item.Label = MakeText("Label", item.transform);
 		item.Normal = new Sprite[3];
 		item.Disabled = new Sprite[3];
