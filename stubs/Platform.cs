@@ -23,7 +23,7 @@ namespace UnityEngine
     public static class Application
     {
         /// <summary>The environment setting that moves the saved data.</summary>
-        public const string DataPathVariable = "GAME_DATA_PATH";
+        internal const string DataPathVariable = "GAME_DATA_PATH";
 
         private static readonly Dictionary<string, SystemLanguage> Languages = new Dictionary<string, SystemLanguage>
         {

@@ -26,7 +26,7 @@ namespace UnityEngine
     /// <summary>A perspective camera looking along its forward axis; the screen origin is bottom left.</summary>
     public sealed class Camera : Behaviour
     {
-        public float fieldOfView = 60f;
+        private const float FieldOfView = 60f;
 
         internal static readonly List<Camera> _all = new List<Camera>();
 
@@ -36,7 +36,7 @@ namespace UnityEngine
             get { return _all.Find(c => c.enabled && c.gameObject.activeInHierarchy && c.gameObject.tag == "MainCamera"); }
         }
 
-        private float FocalLength { get { return Screen.height * 0.5f / (float)Math.Tan(fieldOfView * Mathf.Deg2Rad * 0.5f); } }
+        private float FocalLength { get { return Screen.height * 0.5f / (float)Math.Tan(FieldOfView * Mathf.Deg2Rad * 0.5f); } }
 
         public Ray ScreenPointToRay(Vector3 position)
         {
@@ -302,8 +302,8 @@ namespace UnityEngine
 
     public sealed class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-        public void Play() { isPlaying = true; }
+        internal bool Playing { get; private set; }
+        public void Play() { Playing = true; }
     }
 
     public sealed class AnimationClip : Object
@@ -321,11 +321,11 @@ namespace UnityEngine
         public AnimationClip clip;
         private readonly AnimationState _state = new AnimationState();
 
-        public bool isPlaying { get; private set; }
+        internal bool Playing { get; private set; }
 
         public IEnumerator GetEnumerator() { return new[] { _state }.GetEnumerator(); }
         public void Sample() { }
-        public bool Play() { isPlaying = clip != null; return isPlaying; }
+        public void Play() { Playing = clip != null; }
     }
 
     public sealed class Animator : Behaviour
