@@ -240,7 +240,7 @@ public class JobTests
 		var aborted = new Session(playedTutorial: false);
 		aborted.Do("click Cube\nwait 8\nclick Frame\nwait 8\nclick Frame\nwait 6\nclick Frame\nwait 20\nclick Frame\nwait 3\nclick Back\nwait 2");
 		Assert.Equal(States.LevelSelector, aborted.UI.State);
-		Assert.Contains("analytics tutorialAborted", aborted.Output);
+		Assert.Contains("atState=WaitForReproduceBuild", aborted.Output.Split("analytics tutorialAborted")[1]);
 	}
 
 	[Fact]
@@ -253,6 +253,7 @@ public class JobTests
 		Assert.Contains("text Message: Do you like the game?", screen);
 		session.Do("click Rate it\nwait 1");
 		Assert.Contains("open https://play.google.com/store/apps/details?id=", session.Output);
+		Assert.Contains("analytics promptAnswered dialogName=RatingPrompt dialogResult=Yes playCount=16", session.Output);
 		Assert.True((Preferences.Flags & Preferences.PreferenceFlags.RatedApp) != 0);
 		Assert.Equal(16, Preferences.PlayCount);
 
