@@ -140,11 +140,6 @@ public class IngameController : GameController
         // The correct-trigger is read before the base call, so the narration only fires on the
         // change that first makes the solution correct.
         var wasCorrect = (_triggers & Triggers.BecameCorrect) != 0;
-        base.ViewChangedEvent(controller);
-        if (!wasCorrect & IsCorrect & !IsMinimalAndCorrect && Preferences.SelectedSet == 0 && Game.CurrentLevelIndex == 0)
-        {
-            UI.State = UIController.States.IngameNarration;
-        }
 
         var currentViews = new System.Collections.Generic.Dictionary<bool[,], State[,]>
         {
@@ -202,6 +197,14 @@ public class IngameController : GameController
             ApplyScore(ScoreTypes.LowPenalty);
         }
         _priorCubeCount = CurrentCubeCount;
+
+        // The base call comes after the scoring, so a solved level rates, saves and reports the
+        // score with this change's rewards.
+        base.ViewChangedEvent(controller);
+        if (!wasCorrect & IsCorrect & !IsMinimalAndCorrect && Preferences.SelectedSet == 0 && Game.CurrentLevelIndex == 0)
+        {
+            UI.State = UIController.States.IngameNarration;
+        }
     }
 
     protected override void UIStateChanged(UIController controller, UIController.States state)

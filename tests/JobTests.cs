@@ -141,10 +141,10 @@ public class JobTests
 		string screen = session.Screen();
 		Assert.Contains("text Star1Label: SOLVED", screen);
 		Assert.Equal(3, screen.Split('\n').Count(l => l == "image Shine: Shine"));
-		Assert.Matches("text RatingLabel: BEGINNER 01 / SCORE: [0-9,]+ / HIGHSCORE: [0-9,]+", screen);
+		Assert.Contains($"text RatingLabel: BEGINNER 01 / SCORE: {controller.Score:N0} / HIGHSCORE: {controller.Score:N0}", screen);
 		Assert.True(File.Exists(Path.Combine(Session.DataPath, "Ratings.xml")));
 		Assert.True(Game.IsLevelUnlocked(0, 3));
-		Assert.Matches("score [1-9][0-9]* on LEADERBOARD_ID_SET1", session.Output);
+		Assert.Contains("score " + controller.Score + " on LEADERBOARD_ID_SET1", session.Output);
 		Assert.Contains("analytics levelCompleted", session.Output);
 
 		session.Do("click Next\nwait 2");
