@@ -67,6 +67,8 @@ namespace UnityEngine
         {
             go._asset = true;
             _roots.Remove(go);
+            foreach (var behaviour in go.GetComponentsInChildren<Behaviour>(true))
+                _behaviours.Remove(behaviour);
         }
 
         internal static void AddRoot(GameObject go)
