@@ -192,7 +192,7 @@ namespace UnityEngine
                 foreach (var box in root.GetComponentsInChildren<BoxCollider>())
                 {
                     Vector3 p = camera.WorldToScreenPoint(box.transform.position);
-                    if (box.enabled && box.transform.lossyScale.x != 0 && p.z > 0 && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
+                    if (box.transform.lossyScale.x != 0 && p.z > 0 && p.x >= 0 && p.y >= 0 && p.x < Screen.width && p.y < Screen.height)
                         output.WriteLine("object {0} layer={1} tag={2} at {3},{4}", box.name, LayerMask.LayerToName(box.gameObject.layer), box.gameObject.tag, (int)p.x, (int)p.y);
                 }
             }

@@ -24,7 +24,7 @@ namespace UnityEngine
         internal static float LevelLoadTime;
 
         /// <summary>Where the stand-in device and services print.</summary>
-        public static TextWriter Output = Console.Out;
+        internal static TextWriter Output = Console.Out;
 
         internal static IEnumerable<GameObject> Roots { get { return _roots.ToArray(); } }
 
@@ -298,7 +298,7 @@ namespace UnityEngine
         /// One frame: Start for scripts that have not started, Update, coroutines, rendering
         /// (OnPostRender on camera objects, OnGUI), end-of-frame coroutines, destruction and scene loading.
         /// </summary>
-        public static void Frame()
+        internal static void Frame()
         {
             Time.frameCount++;
             Time.time = (float)(Time.frameCount / 60.0);
@@ -346,7 +346,7 @@ namespace UnityEngine
         }
 
         /// <summary>Runs frames for the given simulated seconds.</summary>
-        public static void Run(float seconds)
+        internal static void Run(float seconds)
         {
             int frames = (int)Math.Round(seconds * 60);
             for (int i = 0; i < frames; i++)

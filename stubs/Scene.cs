@@ -45,7 +45,7 @@ namespace UnityEngine
         }
 
         /// <summary>The pixel the point appears at; z is its depth in front of the camera.</summary>
-        public Vector3 WorldToScreenPoint(Vector3 position)
+        internal Vector3 WorldToScreenPoint(Vector3 position)
         {
             Vector3 local = transform.rotation.inverse * (position - transform.position);
             if (local.z <= 0) return new Vector3(-1, -1, local.z);
@@ -74,34 +74,31 @@ namespace UnityEngine
         public Collider collider;
     }
 
-    public class Collider : Component
-    {
-        public bool enabled = true;
-    }
+    public class Collider : Component { }
 
+    /// <summary>A unit box around its object's origin.</summary>
     public sealed class BoxCollider : Collider
     {
-        public Vector3 center = Vector3.zero;
-        public Vector3 size = Vector3.one;
 
         /// <summary>Slab test in the collider's local space; the distance along the world ray.</summary>
         internal bool Intersect(Ray ray, out float distance)
         {
             distance = 0;
-            Vector3 o = transform.InverseTransformPoint(ray.origin) - center;
+            Vector3 o = transform.InverseTransformPoint(ray.origin);
             Vector3 d = transform.InverseTransformDirection(ray.direction);
             float near = float.NegativeInfinity, far = float.PositiveInfinity;
-            float[] origin = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z }, half = { size.x / 2, size.y / 2, size.z / 2 };
+            float[] origin = { o.x, o.y, o.z }, dir = { d.x, d.y, d.z };
+            const float half = 0.5f;
             Vector3 s = transform.lossyScale;
             if (s.x == 0 || s.y == 0 || s.z == 0) return false;
             for (int i = 0; i < 3; i++)
             {
                 if (Math.Abs(dir[i]) < 1e-9)
                 {
-                    if (Math.Abs(origin[i]) > half[i]) return false;
+                    if (Math.Abs(origin[i]) > half) return false;
                     continue;
                 }
-                float t1 = (-half[i] - origin[i]) / dir[i], t2 = (half[i] - origin[i]) / dir[i];
+                float t1 = (-half - origin[i]) / dir[i], t2 = (half - origin[i]) / dir[i];
                 near = Math.Max(near, Math.Min(t1, t2));
                 far = Math.Min(far, Math.Max(t1, t2));
             }
@@ -125,7 +122,7 @@ namespace UnityEngine
             {
                 foreach (var box in root.GetComponentsInChildren<BoxCollider>())
                 {
-                    if (box.enabled && (layerMask & (1 << box.gameObject.layer)) != 0
+                    if ((layerMask & (1 << box.gameObject.layer)) != 0
                         && box.Intersect(ray, out float distance) && distance <= maxDistance && distance < hit.distance)
                     {
                         hit = new RaycastHit { distance = distance, point = ray.origin + ray.direction * distance, collider = box };
