@@ -23,9 +23,10 @@ public class ProgramTests
 		string[] steps = Session.RunProgram(
 			"wait 8\nclick Cube\nwait 2\nclick 1\nwait 3\nscreen\n" +
 			"gui >>\nwait 0.1\nscreen\nkey LeftArrow\nwait 0.1\nscreen\ngui >\nwait 0.1\nscreen\n" +
-			"gui New\nwait 0.1\nscreen\nkey F\nwait 0.1\nscreen\nkey O\nwait 0.1\nscreen\n" +
+			"gui New\nwait 0.1\nscreen\nkey F\ngui Save\nwait 0.1\nscreen\nkey O\nwait 0.1\nscreen\n" +
 			"gui Delete\nwait 0.1\nscreen\ngui Intermediate (3)\nwait 0.1\nscreen\nkey S\n",
 			data, "C", "editor").Split("music ");
+		Assert.DoesNotContain("no GUI control", string.Concat(steps));
 
 		Assert.Contains("gui 1/5 [<<] [>>] [Save] [New] [Delete] [<] [>] [*Beginner (5)] [Intermediate (3)] [Advanced (3)]", steps[1]);
 		Assert.Contains("gui 2/5", steps[2]);
