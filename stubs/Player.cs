@@ -105,8 +105,14 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("{0} in {1}.{2}: {3}", e.GetType().Name, behaviour.GetType().Name, name, e);
+                LogError(behaviour.GetType().Name + "." + name, e);
             }
+        }
+
+        /// <summary>Errors in the game's code are logged and the frame goes on, as in Unity.</summary>
+        private static void LogError(string where, Exception e)
+        {
+            Console.Error.WriteLine("{0} in {1}: {2}", e.GetType().Name, where, e);
         }
 
         /// <summary>Calls a message on the most derived type that declares it; errors are logged, as Unity does.</summary>
@@ -120,7 +126,7 @@ namespace UnityEngine
             }
             catch (TargetInvocationException e)
             {
-                Console.Error.WriteLine("{0} in {1}.{2}: {3}", e.InnerException.GetType().Name, target.GetType().Name, message, e.InnerException);
+                LogError(target.GetType().Name + "." + message, e.InnerException);
                 return null;
             }
         }
@@ -254,7 +260,7 @@ namespace UnityEngine
             }
             catch (Exception e)
             {
-                Console.Error.WriteLine("{0} in coroutine of {1}: {2}", e.GetType().Name, coroutine._owner.GetType().Name, e);
+                LogError("coroutine of " + coroutine._owner.GetType().Name, e);
                 coroutine._done = true;
                 return;
             }
@@ -280,13 +286,7 @@ namespace UnityEngine
 
         private static List<Behaviour> ActiveBehaviours()
         {
-            var list = new List<Behaviour>();
-            foreach (var behaviour in _behaviours)
-            {
-                if (behaviour._enabled && behaviour._awoken && behaviour.gameObject.activeInHierarchy)
-                    list.Add(behaviour);
-            }
-            return list;
+            return _behaviours.FindAll(b => b._awoken && IsActive(b));
         }
 
         private static bool IsActive(Behaviour behaviour)
