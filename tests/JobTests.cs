@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -73,14 +74,16 @@ public class JobTests
 		Game.Ratings.Add(new RatingSet { new RatingEntry { Rate = GameController.Rating.Solved | GameController.Rating.SolvedOptimal } });
 		string screen = session.Do("click Cube\nwait 2\nscreen");
 		Assert.Contains("text SetName: BEGINNER", screen);
-		Assert.Equal(5, screen.Split('\n').Count(l => l.StartsWith("button LevelItem(Clone): ")));
+		Assert.Equal(15, Regex.Matches(screen, @"button LevelItem\(Clone\): \d+\n").Count);
 		// two stars unlock the levels that need 0, 1 and 2
 		Assert.Equal(3, screen.Split('\n').Count(l => l == "image LevelImage: LevelNormal0"));
 		Assert.Contains("image Ribbon: Ribbon2", screen);
 
 		Assert.Contains("text Message: You need 1 more star to unlock this level.", session.Do("click 4\nwait 3\nscreen"));
 		session.Do("click Frame\nwait 1");
-		Assert.Contains("text SetName: INTERMEDIATE", session.Do("click Next\nwait 1\nscreen"));
+		screen = session.Do("click Next\nwait 1\nscreen");
+		Assert.Contains("text SetName: INTERMEDIATE", screen);
+		Assert.Equal(15, Regex.Matches(screen, @"button LevelItem\(Clone\): \d+\n").Count);
 		Assert.Contains("text SetName: BEGINNER", session.Do("click Previous\nwait 1\nscreen"));
 		Assert.Contains("text SetName: ADVANCED", session.Do("click Previous\nwait 1\nscreen"));
 		Assert.Contains("text SetName: BEGINNER", session.Do("click Next\nwait 1\nscreen"));
