@@ -505,10 +505,11 @@ public abstract class GameController : MonoBehaviour
 		if (_perspectiveTiles.ContainsKey(perspective)) {
 			BaseObject[] tiles = _perspectiveTiles[perspective];
 			for (var j = 0; j < tiles.Length; j++) {
+				tiles[j].gameObject.SetActive(false);
 				_poolLateralTiles.Enqueue(tiles[j]);
 			}
 		}
-		// Tiles from the previous layout go back to the pool first, then one tile is made per cell
+		// Tiles from the previous layout go back to the pool first, hidden until reused, then one tile is made per cell
 		// of this face, x columns by y rows.
 		_perspectiveTiles[perspective] = new BaseObject[x * y];
 		for (var a = 0; a < x; a++) {
