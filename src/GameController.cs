@@ -509,8 +509,8 @@ public abstract class GameController : MonoBehaviour
 				_poolLateralTiles.Enqueue(tiles[j]);
 			}
 		}
-		// Tiles from the previous layout go back to the pool first, hidden until reused, then one tile is made per cell
-		// of this face, x columns by y rows.
+		// Tiles from the previous layout go back to the pool first, hidden until reused, then one
+		// tile is made per cell of this face, x columns by y rows.
 		_perspectiveTiles[perspective] = new BaseObject[x * y];
 		for (var a = 0; a < x; a++) {
 			for (var b = 0; b < y; b++) {
