@@ -88,6 +88,12 @@ public class RuleTests
 		slow.Do("wait 150");
 		slow.BuildTarget();
 		Assert.Equal(9 * (int)(500000 / 9 * 0.25f), slow.Controller.Score);
+
+		var late = new Session();
+		late.OpenLevel(0);
+		late.Do("wait 400");
+		late.BuildTarget();
+		Assert.Equal(9 * (int)(500000 / 9 * 0.05f), late.Controller.Score);
 	}
 
 	[Fact]
