@@ -53,9 +53,9 @@ public class SocialWrapper
     {
         foreach (IAchievement achievement in achievements)
         {
-            // No unlocked-state check is made, so every loaded achievement ID counts as already
-            // reported.
-            _cache.Add(achievement.id);
+            // Only unlocked achievements count as already reported; locked ones are still sent.
+            if (achievement.completed)
+                _cache.Add(achievement.id);
         }
     }
 

@@ -1,5 +1,5 @@
 // Stand-in for the Play Games sign-in plug-in: it signs in at once and keeps, prints and answers the
-// achievements and scores it is given, in memory for the run.
+// achievements (with their progress) and scores it is given, in memory for the run.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -24,7 +24,7 @@ namespace GooglePlayGames
     public sealed class PlayGamesPlatform : ISocialPlatform, ILocalUser
     {
         private static PlayGamesPlatform _instance;
-        private readonly List<string> _achievements = new List<string>();
+        private readonly Dictionary<string, double> _achievements = new Dictionary<string, double>();
         private readonly Dictionary<string, long> _scores = new Dictionary<string, long>();
 
         public static bool DebugLogEnabled { get; set; }
@@ -52,12 +52,12 @@ namespace GooglePlayGames
 
         public void LoadAchievements(Action<IAchievement[]> callback)
         {
-            callback(_achievements.Select(id => (IAchievement)new Achievement(id)).ToArray());
+            callback(_achievements.Select(p => (IAchievement)new Achievement(p.Key, p.Value >= 100.0)).ToArray());
         }
 
         public void ReportProgress(string achievementID, double progress, Action<bool> callback)
         {
-            if (!_achievements.Contains(achievementID)) _achievements.Add(achievementID);
+            _achievements[achievementID] = Math.Max(progress, _achievements.TryGetValue(achievementID, out double known) ? known : 0);
             Player.Output.WriteLine("achievement {0} {1}%", achievementID, progress);
             callback(true);
         }
@@ -71,7 +71,7 @@ namespace GooglePlayGames
 
         public void ShowAchievementsUI()
         {
-            Player.Output.WriteLine("achievements: {0}", _achievements.Count == 0 ? "none" : string.Join(", ", _achievements));
+            Player.Output.WriteLine("achievements: {0}", _achievements.Count == 0 ? "none" : string.Join(", ", _achievements.Keys));
         }
 
         public void ShowLeaderboardUI()
@@ -81,8 +81,9 @@ namespace GooglePlayGames
 
         private sealed class Achievement : IAchievement
         {
-            public Achievement(string id) { this.id = id; }
+            public Achievement(string id, bool completed) { this.id = id; this.completed = completed; }
             public string id { get; private set; }
+            public bool completed { get; private set; }
         }
     }
 }
