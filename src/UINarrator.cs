@@ -112,7 +112,6 @@ public class UINarrator : BaseMenu
     {
         // Each call adds a separate story; the points are copied into the story's own queue.
         _pointingStories.Enqueue(new PointingStory(position, inWorldSpace, pointingDuration, callback));
-        _isPointing = false;
 
         if (!IsVisible)
         {
@@ -120,9 +119,10 @@ public class UINarrator : BaseMenu
         }
 
         // The pointing chain starts only when this story is the sole one, since NextPointer moves
-        // to any later story itself.
+        // to any later story itself; a point still moving then goes on to its end.
         if(_pointingStories.Count == 1)
         {
+            _isPointing = false;
             QubieAnimator.SetTrigger("Point");
             StartCoroutine(PostponeNextPointer(DefaultPointingDuration, false));
         }

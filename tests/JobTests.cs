@@ -240,6 +240,14 @@ public class JobTests
 		Assert.Contains("achievement TUTORIAL_ACHIEVEMENT_ID", session.Output);
 		Assert.True((Preferences.Flags & Preferences.PreferenceFlags.PlayedTutorial) != 0);
 
+		// a second pointing story asked for while the first one's pointer still moves waits its turn
+		string pointed = "";
+		session.UI.Narrator.PointAt(() => pointed += "1", false, Vector3.zero);
+		session.Do("wait 0.6");
+		session.UI.Narrator.PointAt(() => pointed += "2", false, Vector3.one);
+		session.Do("wait 5");
+		Assert.Equal("12", pointed);
+
 		var aborted = new Session(playedTutorial: false);
 		aborted.Do("click Cube\nwait 8\nclick Frame\nwait 8\nclick Frame\nwait 6\nclick Frame\nwait 20\nclick Frame\nwait 3\nclick Back\nwait 2");
 		Assert.Equal(States.LevelSelector, aborted.UI.State);
