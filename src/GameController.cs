@@ -845,7 +845,8 @@ public abstract class GameController : MonoBehaviour
 	/// <param name="perspective">Perspective.</param>
 	private void UpdateLateralTiles(Perspective perspective)
 	{
-		if (ColorProvider.LateralSharedMaterials.ContainsKey(perspective)) {
+		// Before the first level is loaded there are no tiles to update.
+		if (ColorProvider.LateralSharedMaterials.ContainsKey(perspective) && _perspectiveTiles.ContainsKey(perspective)) {
 			float dot = 1f;
 			// The horizontal part of the camera direction is used for the four side walls, so
 			// looking down steeply does not change how the front, back, left and right faces fade.
