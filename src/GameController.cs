@@ -581,10 +581,11 @@ public abstract class GameController : MonoBehaviour
 				RemoveAndFadeOutCube(entry.GridPosition);
 				break;
 			case ChangeEntry.ChangeAction.Removed:
-				AddCube(entry.GridPosition);
+				// The views update once, here, as RemoveAndFadeOutCube above updates them itself.
+				AddCube(entry.GridPosition, false);
+				RaisePerspectiveChanged();
 				break;
 			}
-			RaisePerspectiveChanged();
 		}
 	}
 	/// <summary>
@@ -725,9 +726,11 @@ public abstract class GameController : MonoBehaviour
 	public virtual void HandleAddCube(Vector gridPos)
 	{
 		if (IsValidGridPosition(gridPos)) {
-			BaseObject cube = AddCube(gridPos);
+			BaseObject cube = AddCube(gridPos, false);
 			if (cube != null) {
+				// The move is logged before the views update, so a solving move is counted.
 				_changeLog.Push(new ChangeEntry(ChangeEntry.ChangeAction.Added, gridPos));
+				RaisePerspectiveChanged();
 			}
 		}
 	}
