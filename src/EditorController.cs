@@ -251,12 +251,12 @@ public class EditorController : GameController
 			{
 				_setIndex = setIndex;
 				// A level is moved to another set only if that leaves at least one level in the
-				// current set; afterwards the previous level is shown.
+				// current set; afterwards the previous level is shown, or the new first one.
 				if (CurrentSet[Game.CurrentLevelIndex].Set != _setIndex && CurrentSet.Count > 1)
 				{
 					Game.Levels.ChangeSet(CurrentSet[Game.CurrentLevelIndex], _setIndex);
 					UpdateSetLabels();
-					PreviousLevel();
+					LoadLevel(CurrentSet[Mathf.Max(Game.CurrentLevelIndex - 1, 0)]);
 				}
 			}
 		}
