@@ -107,6 +107,11 @@ public class MessageBox : MonoBehaviour
     /// </summary>
     private bool _updateTransform;
 
+    /// <summary>
+    /// The running <see cref="Tell"/> coroutine.
+    /// </summary>
+    private Coroutine _tell;
+
     #endregion Non UI Fields
 
     #endregion Fields
@@ -196,8 +201,8 @@ public class MessageBox : MonoBehaviour
         {
             _messages.Clear();
             Visible = false;
-            Group.blocksRaycasts = true;
-            Group.interactable = true;
+            Group.blocksRaycasts = false;
+            Group.interactable = false;
             _stateChanged = Time.time;
             _updateTransform = true;
 
@@ -292,7 +297,11 @@ public class MessageBox : MonoBehaviour
             _callback = callback;
             _style = DialogStyle.Information;
             Show();
-            StartCoroutine(Tell());
+            // A story told from the last one's callback stops the last one's Tell, so only one
+            // drives the text.
+            if (_tell != null)
+                StopCoroutine(_tell);
+            _tell = StartCoroutine(Tell());
         }
     }
 

@@ -35,6 +35,7 @@ public class TweetShot : MonoBehaviour
             screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
             screenShot.Apply();
             PostTweet(screenShot);
+            Destroy(screenShot);
             _composeTweet = false;
         }
     }

@@ -260,6 +260,7 @@ namespace UnityEngine
     public class MonoBehaviour : Behaviour
     {
         public Coroutine StartCoroutine(IEnumerator routine) { return Player.StartCoroutine(this, routine); }
+        public void StopCoroutine(Coroutine routine) { routine._done = true; }
     }
 
     public class Transform : Component
