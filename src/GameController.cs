@@ -581,9 +581,8 @@ public abstract class GameController : MonoBehaviour
 				RemoveAndFadeOutCube(entry.GridPosition);
 				break;
 			case ChangeEntry.ChangeAction.Removed:
-				// The views update once, here, as RemoveAndFadeOutCube above updates them itself.
-				AddCube(entry.GridPosition, false);
-				RaisePerspectiveChanged();
+				// Each branch updates the views itself, once.
+				AddCube(entry.GridPosition);
 				break;
 			}
 		}
