@@ -6,7 +6,7 @@ public class AmbientController : MonoBehaviour
     private const float VolumeDamping = 0.5f;
     private const float AudioTransitionTime = 0.8f;
 
-    public float Volume = 0.7f;
+    public float Volume = Global.AmbientVolume;
     public UIController UI;
     public AudioClip AmbientClip;
     public AudioClip MenuClip;

@@ -318,8 +318,8 @@ public class CameraController : MonoBehaviour
 
                     switch (go.tag)
                     {
-                        case "ViewTop":
-                        case "ViewBottom":
+                        case Layer.Tags.ViewTop:
+                        case Layer.Tags.ViewBottom:
                             // From top or bottom the grid stays horizontal unless the camera is
                             // below 60 degrees of pitch; side faces switch to a vertical plane
                             // only under 20 degrees.

@@ -11,7 +11,7 @@ public class Cube : BaseObject
 		Pivot.transform.localEulerAngles = euler;
 		// The timestamp is static, so all cubes share one 0.1 s gap and many cubes appearing
 		// together play a single sound.
-		if (FadeInClip != null && (Time.time - _audioPlayedLast) > .1f)
+		if (FadeInClip != null && (Time.time - _audioPlayedLast) > Global.GeneralFxTimeout)
 		{
 			_audio.PlayOneShot(FadeInClip);
 			_audioPlayedLast = Time.time;
@@ -34,7 +34,7 @@ public class Cube : BaseObject
 	public override void FadeOut(float delay)
 	{
 		base.FadeOut(delay);
-		if (FadeOutClip != null && (Time.time - _audioPlayedLast) > .1f)
+		if (FadeOutClip != null && (Time.time - _audioPlayedLast) > Global.GeneralFxTimeout)
 		{
 			_audio.PlayOneShot(FadeOutClip);
 			_audioPlayedLast = Time.time;

@@ -411,7 +411,7 @@ public abstract class GameController : MonoBehaviour
 		if (!CurrentMatrix[gridPos.X, gridPos.Y, gridPos.Z]) {
 			BaseObject cube;
 			if (_poolCubes.Count == 0) {
-				GameObject cubeObj = (GameObject)Instantiate(Resources.Load("Prefabs/Cube"));
+				GameObject cubeObj = (GameObject)Instantiate(Resources.Load(Global.CubePrefabPath));
 				cubeObj.transform.parent = transform;
 				cube = cubeObj.GetComponent<BaseObject>();
 			} else {
@@ -516,7 +516,7 @@ public abstract class GameController : MonoBehaviour
 			for (var b = 0; b < y; b++) {
 				BaseObject tile;
 				if (_poolLateralTiles.Count == 0) {
-					GameObject tileObj = (GameObject)Instantiate(Resources.Load("Prefabs/LateralTile"));
+					GameObject tileObj = (GameObject)Instantiate(Resources.Load(Global.LateralTilePrefabPath));
 					tileObj.transform.parent = transform;
 					tile = tileObj.GetComponent<BaseObject>();
 				} else {
@@ -530,31 +530,31 @@ public abstract class GameController : MonoBehaviour
 				Vector3 rot = Vector3.zero;
 				switch (perspective) {
 				case Perspective.Top:
-					tile.tag = "ViewTop";
+					tile.tag = Layer.Tags.ViewTop;
 					pos = GetLocalPosition(a, gridSize.Y, b);
 					rot = Vector3.left * -90f;
 					break;
 				case Perspective.Bottom:
-					tile.tag = "ViewBottom";
+					tile.tag = Layer.Tags.ViewBottom;
 					pos = GetLocalPosition (a, -1, b);
 					rot = Vector3.left * 90f;
 					break;
 				case Perspective.Front:
-					tile.tag = "ViewFront";
+					tile.tag = Layer.Tags.ViewFront;
 					pos = GetLocalPosition(a, b, -1);
 					break;
 				case Perspective.Back:
-					tile.tag = "ViewBack";
+					tile.tag = Layer.Tags.ViewBack;
 					pos = GetLocalPosition(a, b, gridSize.Z);
 					rot = Vector3.up * 180f;
 					break;
 				case Perspective.Left:
-					tile.tag = "ViewLeft";
+					tile.tag = Layer.Tags.ViewLeft;
 					pos = GetLocalPosition(-1, b, a);
 					rot = Vector3.up * 90f;
 					break;
 				case Perspective.Right:
-					tile.tag = "ViewRight";
+					tile.tag = Layer.Tags.ViewRight;
 					pos = GetLocalPosition(gridSize.X, b, a);
 					rot = Vector3.up * -90f;
 					break;
@@ -681,13 +681,13 @@ public abstract class GameController : MonoBehaviour
 	public virtual Vector3 GetLocalPosition(int x, int y, int z)
 	{
 		Vector3 gridSize = GridSize.AsVector3();
-		gridSize *= 1f;
+		gridSize *= Global.TileSpacing;
 		// Each cell centre is half a unit from its corner, and x and z are centred on the origin:
 		// on a grid 4 wide, x = 0 maps to -1.5 and x = 3 maps to 1.5.
-		Vector3 pos = Vector3.one * 1f * 0.5f;
-		pos.x += x * 1f - gridSize.x * 0.5f;
-		pos.y += y * 1f;
-		pos.z += z * 1f - gridSize.z * 0.5f;
+		Vector3 pos = Vector3.one * Global.TileSpacing * 0.5f;
+		pos.x += x * Global.TileSpacing - gridSize.x * 0.5f;
+		pos.y += y * Global.TileSpacing;
+		pos.z += z * Global.TileSpacing - gridSize.z * 0.5f;
 		return pos;
 	}
 	/// <summary>
@@ -698,7 +698,7 @@ public abstract class GameController : MonoBehaviour
 	public virtual Vector GetGridPosition(Vector3 position)
 	{
 		Vector3 gridSize = GridSize.AsVector3();
-		gridSize *= 1f;
+		gridSize *= Global.TileSpacing;
 		Vector gridPos = Vector.zero;
 		// This is the inverse of GetLocalPosition, clamped into the grid, so a point outside still
 		// maps to the nearest edge cell.
@@ -889,7 +889,7 @@ public abstract class GameController : MonoBehaviour
 			}
 			// Alpha is capped at 0.4 so the tiles never hide the cubes; a negative dot clamps to
 			// 0, and those tiles are also deactivated below.
-			c.a = Mathf.Clamp(c.a, 0f, 0.4f);
+			c.a = Mathf.Clamp(c.a, 0f, ColorProvider.SideCubeMaxOpacity);
 			mat.color = c;
 			var visible = dot > 0f;
 			BaseObject[] tiles = _perspectiveTiles[perspective];
@@ -939,7 +939,7 @@ public abstract class GameController : MonoBehaviour
 		// TimerStartDelay seconds after loading.
 		if (_isPlaying && UI.State == UIController.States.Ingame &&
 		    IsTimeLimited && (_triggers & Triggers.TimeElapsed) == 0 &&
-		    ElapsedTime >= 300f) {
+		    ElapsedTime >= Game.PlayingTime) {
 			RaiseGameStateChanged(GameEvent.TimeElapsed);
 		}
 		if (GridSize == Vector.zero) {

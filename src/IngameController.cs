@@ -46,7 +46,7 @@ public class IngameController : GameController
                 // The reward factor falls quadratically with whole elapsed seconds over a 300
                 // second span: at 150 s it is (1 - 0.5)^2 = 0.25, and from about 233 s on it stays
                 // at the 0.05 floor, since the base stops at zero.
-                var factor = Mathf.Max(1 - Mathf.Floor(ElapsedTime) / 300, 0f);
+                var factor = Mathf.Max(1 - Mathf.Floor(ElapsedTime) / Game.PlayingTime, 0f);
                 factor = Mathf.Clamp(factor * factor, MinScoreFactor, 1f);
                 _score += (int)(_baseScore * factor);
                 break;

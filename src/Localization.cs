@@ -152,9 +152,9 @@ public static class Localization
 			       "\n\nThanks to:" +
 			       "\nMax Example" +
 			       "\nfor Level Design" +
-			       "\n<size=15>\n</size>Alex and my colleagues" +
+			       SmallIndent + "Alex and my colleagues" +
 			       "\nfor Testing" +
-			       "\n<size=15>\n</size>Chris Sample" +
+			       SmallIndent + "Chris Sample" +
 			       "\nfor the Track" +
 			       "\nFrequency Band";
 		}

@@ -133,7 +133,7 @@ public static class MathExt
         int minutes = (int)Mathf.Floor(time / 60f);
         int secondes = (int)Mathf.Floor(time % 60f);
         int ms = (int)Mathf.Floor((time % 1f) * 100);
-        return string.Format("{0}:{1}:{2}", minutes.ToString(), secondes.ToString("0#"), ms.ToString("0#"));
+        return string.Format(Localization.TimeFormat, minutes.ToString(), secondes.ToString("0#"), ms.ToString("0#"));
     }
 
     /// <summary>
@@ -143,7 +143,7 @@ public static class MathExt
     {
         int minutes = (int)Mathf.Floor(time / 60f);
         int secondes = (int)Mathf.Floor(time % 60f);
-        return string.Format("{0}:{1}", minutes.ToString(), secondes.ToString("0#"));
+        return string.Format(Localization.TimeFormatShort, minutes.ToString(), secondes.ToString("0#"));
     }
 
     /// <summary>

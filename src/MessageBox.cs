@@ -404,18 +404,18 @@ public class MessageBox : MonoBehaviour
         {
             // The scale animation runs for 0.7 seconds; the time is capped so the easing ends
             // exactly at its final value.
-            float animationValue = Mathf.Min(Time.time - _stateChanged, 0.7f);
-            float step = animationValue / 0.7f;
+            float animationValue = Mathf.Min(Time.time - _stateChanged, Global.UITransitionTime);
+            float step = animationValue / Global.UITransitionTime;
 
             RectTransform rt = GetComponent<RectTransform>();
 
             if (Visible)
             {
-                rt.localScale = Vector3.one * (float)Easing.ElasticEaseOut(animationValue, 0d, 1d, 0.7f);
+                rt.localScale = Vector3.one * (float)Easing.ElasticEaseOut(animationValue, 0d, 1d, Global.UITransitionTime);
             }
             else
             {
-                rt.localScale = Vector3.one * (float)Easing.QuadEaseIn(animationValue, 1d, -1d, 0.7f);
+                rt.localScale = Vector3.one * (float)Easing.QuadEaseIn(animationValue, 1d, -1d, Global.UITransitionTime);
             }
 
             // Because the time is capped, step reaches exactly 1 and the animation stops.

@@ -106,7 +106,7 @@ public class TutorialController : GameController
                         {
                             AddCube(cube);
                         }
-                        UI.IngameMenu.LabelCubeCount.CrossFadeAlpha(1.0f, 0.7f, true);
+                        UI.IngameMenu.LabelCubeCount.CrossFadeAlpha(1.0f, Global.UITransitionTime, true);
                         // The change log is cleared so that the cubes the tutorial added cannot be
                         // undone by the player.
                         _changeLog.Clear();

@@ -234,9 +234,9 @@ public class UIController : MonoBehaviour
         ButtonBack.enabled = enable;
 
         if (enable)
-            ButtonBack.GetComponentInChildren<Text>().CrossFadeAlpha(1, 0.7f, true);
+            ButtonBack.GetComponentInChildren<Text>().CrossFadeAlpha(1, Global.UITransitionTime, true);
         else
-            ButtonBack.GetComponentInChildren<Text>().CrossFadeAlpha(0, 0.7f, true);
+            ButtonBack.GetComponentInChildren<Text>().CrossFadeAlpha(0, Global.UITransitionTime, true);
     }
 
     /// <summary>
@@ -259,7 +259,7 @@ public class UIController : MonoBehaviour
                 // Prompts only at positive multiples of 15 (15, 30, 45, ...) and only while the
                 // app is not marked as rated. The increment (for example 15 to 16) stops the
                 // prompt from reappearing on the next visit at the same count.
-                if (Preferences.PlayCount >= 15 && Preferences.PlayCount % 15 == 0 && (Preferences.Flags & Preferences.PreferenceFlags.RatedApp) == 0)
+                if (Preferences.PlayCount >= Global.RatingPromptRaise && Preferences.PlayCount % Global.RatingPromptRaise == 0 && (Preferences.Flags & Preferences.PreferenceFlags.RatedApp) == 0)
                 {
                     Preferences.PlayCount++;
 

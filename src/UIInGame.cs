@@ -43,10 +43,10 @@ public partial class UIIngame : BaseMenu
 
             // Labels sit half the grid extent from the centre on each side. A grid 4 deep puts
             // Front at z = -2 and Back at z = 2.
-            AxisFront.rectTransform.localPosition = new Vector3(0f, 0f, -1f) * UI.CurrentController.GridSize.Z * 1f * 0.5f;
-            AxisBack.rectTransform.localPosition = new Vector3(0f, 0f, 1f) * UI.CurrentController.GridSize.Z * 1f * 0.5f;
-            AxisLeft.rectTransform.localPosition = new Vector3(1f, 0f, 0f) * UI.CurrentController.GridSize.X * 1f * 0.5f;
-            AxisRight.rectTransform.localPosition = new Vector3(-1f, 0f, 0f) * UI.CurrentController.GridSize.X * 1f * 0.5f;
+            AxisFront.rectTransform.localPosition = new Vector3(0f, 0f, -1f) * UI.CurrentController.GridSize.Z * Global.TileSpacing * 0.5f;
+            AxisBack.rectTransform.localPosition = new Vector3(0f, 0f, 1f) * UI.CurrentController.GridSize.Z * Global.TileSpacing * 0.5f;
+            AxisLeft.rectTransform.localPosition = new Vector3(1f, 0f, 0f) * UI.CurrentController.GridSize.X * Global.TileSpacing * 0.5f;
+            AxisRight.rectTransform.localPosition = new Vector3(-1f, 0f, 0f) * UI.CurrentController.GridSize.X * Global.TileSpacing * 0.5f;
 
             Text[] axisTexts = new Text[] { AxisFront, AxisBack, AxisLeft, AxisRight };
 
@@ -172,7 +172,7 @@ public partial class UIIngame : BaseMenu
         // still running. The shown time is capped at 300 s, i.e. "5:00".
         if(IsVisible && Time.frameCount % 30 == 0 && this.UI.CurrentController.IsTimeLimited && !this.UI.CurrentController.TimeElapsed)
         {
-            float timeValue = Mathf.Min(UI.CurrentController.ElapsedTime, 300f);
+            float timeValue = Mathf.Min(UI.CurrentController.ElapsedTime, Game.PlayingTime);
             Timer.text = MathExt.TimeToStringShort(timeValue);
         }
 

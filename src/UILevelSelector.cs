@@ -261,15 +261,13 @@ public class UILevelSelector : BaseMenu
     /// </summary>
     private void CalculateCellSize()
     {
-        var rowCount = 5f;
-        
         var rt = Grid.GetComponent<RectTransform>();
         float containerHeight = rt.rect.height;
 
         var cellSize = Grid.cellSize;
         // The cell height is the container height split over five rows, clamped to 40..200 and
         // floored; for example a 730 high container gives 146, and 1200 gives 200.
-        cellSize.y = Mathf.Floor(Mathf.Clamp(containerHeight / rowCount, 40, 200));
+        cellSize.y = Mathf.Floor(Mathf.Clamp(containerHeight / RowCount, 40, 200));
         // The cell is kept square by copying the height into the width.
         cellSize.x = cellSize.y;
         Grid.cellSize = cellSize;

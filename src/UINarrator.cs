@@ -157,7 +157,7 @@ public class UINarrator : BaseMenu
             _isPointing = true;
             _pointingStarted = Time.time;
 
-            Pointer.CrossFadeAlpha(1f, 0.7f, true);
+            Pointer.CrossFadeAlpha(1f, Global.UITransitionTime, true);
         }
         else
         {
@@ -165,7 +165,7 @@ public class UINarrator : BaseMenu
 
             // After the last story the pointer's next glide starts from the zero position.
             _priorPointingPosition = Vector3.zero;
-            Pointer.CrossFadeAlpha(0f, 0.7f, true);
+            Pointer.CrossFadeAlpha(0f, Global.UITransitionTime, true);
         }
     }
 
