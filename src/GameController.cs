@@ -612,7 +612,7 @@ public abstract class GameController : MonoBehaviour
 			sortedCubes.Sort(SortCameraDistance);
 			var i = 0;
 			foreach (BaseObject cubeObj in sortedCubes) {
-				var progress = (float)i / (float)sortedCubes.Count;
+				var progress = (float)i / sortedCubes.Count;
 				progress *= progress;
 				cubeObj.Disappear(progress * 0.5f);
 				i++;
@@ -834,9 +834,9 @@ public abstract class GameController : MonoBehaviour
 				transformations.Add(transform);
 			}
 		}
-		foreach (var cube in transformations) {
+		foreach (var transformation in transformations) {
 			foreach (var pos in temp.Cubes) {
-				cube.Transform(pos);
+				transformation.Transform(pos);
 			}
 		}
 		return temp;

@@ -24,7 +24,7 @@ public class Pillar : MonoBehaviour
             Vector3 scale = Vector3.one;
             // Scale falls linearly from 1.0 for the first cube. With 8 cubes the last is 0.8 * 1/8
             // + 0.2 = 0.3, so MinScale itself is never reached.
-            scale *= extra * (1.0f - (float)(i) / (float)(CubeCount)) + MinScale;
+            scale *= extra * (1.0f - (float)i / CubeCount) + MinScale;
 
             cube.transform.localScale = scale;
             _cubes.Add(cube);

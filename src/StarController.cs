@@ -24,16 +24,16 @@ public class StarController : MonoBehaviour
     private Vector3 RandomPosition()
     {
         // These angles are passed to Sin and Cos, which take radians.
-        var polar = Random.Range(-180f, 179f);
+        var azimuth = Random.Range(-180f, 179f);
         var rand = Random.Range(0f, 1f);
         // Taking acos of a uniform value in [-1, 1] spreads points evenly over the sphere instead
         // of crowding the poles.
-        var azym = Mathf.Acos((2.0f * rand) - 1.0f);
+        var polar = Mathf.Acos((2.0f * rand) - 1.0f);
 
         Vector3 ret = new Vector3();
-        ret.x = Mathf.Sin(azym) * Mathf.Cos(polar);
-        ret.y = Mathf.Sin(azym) * Mathf.Sin(polar);
-        ret.z = Mathf.Cos(azym);
+        ret.x = Mathf.Sin(polar) * Mathf.Cos(azimuth);
+        ret.y = Mathf.Sin(polar) * Mathf.Sin(azimuth);
+        ret.z = Mathf.Cos(polar);
 
         return ret * GlobeRadius;
     }

@@ -31,7 +31,7 @@ public class TweetShot : MonoBehaviour
     {
         if (_composeTweet)
         {
-            Texture2D screenShot = new Texture2D((int)Screen.width, (int)Screen.height, TextureFormat.RGB24, false);
+            Texture2D screenShot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
             screenShot.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
             screenShot.Apply();
             PostTweet(screenShot);

@@ -145,7 +145,7 @@ public class UIController : MonoBehaviour
                     case States.LevelEnded:
                         {
                             var euler = CameraController.TargetEuler;
-                            euler.x = global::CameraController.BirdEuler.x;
+                            euler.x = CameraController.BirdEuler.x;
                             CameraController.TargetEuler = euler;
                         }
                         break;

@@ -144,10 +144,10 @@ public class UINarrator : BaseMenu
                 return;
             }
 
-            var point = _pointingStories.Peek();
+            var story = _pointingStories.Peek();
 
-            _targetPointingPosition = point.Points.Dequeue();
-            if (point.InWorldSpace)
+            _targetPointingPosition = story.Points.Dequeue();
+            if (story.InWorldSpace)
             {
                 // World positions are converted using the main camera and then treated as screen
                 // points, like the others.
@@ -225,10 +225,10 @@ public class UINarrator : BaseMenu
                 PointingEnded();
             }
 
-            float value = Mathf.Min(Time.time - _pointingStarted, (float)PointingTime);
+            float value = Mathf.Min(Time.time - _pointingStarted, PointingTime);
             // Time is capped at PointingTime so the easing reaches exactly 1, which ends the point
             // by itself.
-            float easingValue = (float)Easing.QuadEaseOut(value, 0d, 1d, (double)PointingTime);
+            float easingValue = (float)Easing.QuadEaseOut(value, 0d, 1d, PointingTime);
             // The pointer moves from the last target toward the new one, with the easing as the
             // fraction.
             Pointer.rectTransform.position = (_targetPointingPosition - _priorPointingPosition) * easingValue + _priorPointingPosition;
